@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using Rendatro.Communication.Localization;
+using Rendatro.Streaming;
+using System.IO;
+
+namespace Rendatro.Devices.PUE7.Database
+{
+    public class LabelRecord : SequentialSerializer
+    {
+        /// <summary>
+        /// Description: Nazwa.
+        /// Unit/Range:  20 characters string.
+        /// </summary>
+        [DisplayNameEx("name")]
+        [Sequential(1)]
+        public string name { get; set; }
+
+        /// <summary>
+        /// Description: Kod.
+        /// Unit/Range:  20 characters string.
+        /// </summary>
+        [Sequential(2)]
+        [DisplayNameEx("code")]
+        public string code { get; set; }
+
+        /// <summary>
+        /// Description: Index ID.
+        /// Unit/Range:  0 - 1000
+        /// </summary>
+        [DisplayNameEx("id")]
+        [Sequential(0)]
+        public uint id { get; set; }
+
+        /// <summary>
+        /// Description: Wzorzec.
+        /// Unit/Range:  255 characters string.
+        /// </summary>
+        [DisplayNameEx("wzorzec")]
+        [Sequential(3)]
+        public string wzorzec { get; set; }
+
+        public static LabelRecord Create(byte[] input)
+        {
+            LabelRecord inst = new LabelRecord();
+            inst.Serializer.Deserialize(input);
+            return inst;
+        }
+
+        protected override void DoSerialize(BinaryWriter writer)
+        {
+            writer.Write(SerializedString(name));
+            writer.Write(SerializedString(code));
+            writer.Write(id);
+            writer.Write(SerializedString(wzorzec));
+        }
+
+        protected override bool DoDeserialize(BinaryReader reader)
+        {
+            name = reader.ReadString();
+            code = reader.ReadString();
+            id = reader.ReadUInt32();
+            wzorzec = reader.ReadString();
+            return true;
+        }
+
+        protected override void DoGetValues(SequentialStringList writer)
+        {
+            writer.AddRange(GetValues());
+        }
+
+        private string[] GetValues()
+        {
+            return new string[] { id.ToString(invariant), SerializedString(name),
+SerializedString(code),
+SerializedString(wzorzec) };
+        }
+
+        protected override void DoSetValues(SequentialStringList reader)
+        {
+            id = uint.Parse(reader.GetNext());
+            name = reader.GetNext();
+            code = reader.GetNext();
+            wzorzec = reader.GetNext();
+        }
+    }
+}

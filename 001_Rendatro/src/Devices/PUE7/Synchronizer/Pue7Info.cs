@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+
+using Rendatro.Streaming;
+using Rendatro.Devices.PUE7.Database;
+using Rendatro.Devices.PUE7.Synchronizer;
+using Rendatro.Communication;
+using Rendatro.Communication.Serial;
+
+namespace Rendatro.Devices.PUE7.Synchronizer
+{
+    public class Pue7Info : SequentialSerializer
+    {
+        public string Identify;
+        public string SoftwareVersion;
+        public int FactoryNumber;
+        public DateTime CurrentTime;
+        public Unit CalibrationUnit;
+        public Unit CalibrationUnit2;
+
+        public static Pue7Info Create(byte[] input)
+        {
+            Pue7Info new_status = new Pue7Info();
+            new_status.Serializer.Deserialize(input);
+            return new_status;
+        }
+
+
+        protected override void DoSerialize(BinaryWriter writer)
+        {
+            writer.Write(SerializedString(Identify));
+            writer.Write(SerializedString(SoftwareVersion));
+            writer.Write(FactoryNumber);
+            writer.Write(SerializedDateTime(CurrentTime));
+            writer.Write((byte)CalibrationUnit);
+            writer.Write((byte)CalibrationUnit2);
+        }
+
+        protected override bool DoDeserialize(BinaryReader reader)
+        {
+            Identify = reader.ReadString();
+            SoftwareVersion = reader.ReadString();
+            FactoryNumber = reader.ReadInt32();
+            CurrentTime = DateTime.FromBinary(reader.ReadInt64());
+            CalibrationUnit = (Unit)reader.ReadByte();
+            CalibrationUnit2 = (Unit)reader.ReadByte();
+
+            return true;
+        }
+    }
+}

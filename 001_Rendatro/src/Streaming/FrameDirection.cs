@@ -1,0 +1,18 @@
+namespace Rendatro.Streaming
+{
+  /// <summary>
+  /// kierunek ramki komunikacyjnej
+  /// </summary>
+  public enum FrameDirection : byte
+  {
+    /// <summary>
+    /// zapytanie
+    /// </summary>
+    Request = 6,
+
+    /// <summary>
+    /// odpowiedź
+    /// </summary>
+    Response = 7
+  }
+}

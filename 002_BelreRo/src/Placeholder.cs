@@ -1,0 +1,6 @@
+namespace BelreRo
+{
+    public class Placeholder
+    {
+    }
+}
