@@ -134,6 +134,9 @@ namespace Rendatro.IO
       Path = ini.Path;
       SaveOnExit = ini.SaveOnExit;
       DefaultValue = ini.DefaultValue;
+      foreach (var section in ini.sections.Values)
+        foreach (DictionaryEntry entry in section)
+          EnsureSection(section.Name)[(string)entry.Key] = (string)entry.Value;
       isChanged = false;
       _loading = false;
     }
@@ -168,13 +171,13 @@ namespace Rendatro.IO
         IniSection sec = null;
         foreach (var line2 in lines)
         {
-          line = Encoding.DecodeLine(line2);
+          line = line2.Trim();
           switch (Encoding.CheckLine(line))
           {
             case Encoding.LineType.Section:
               {
                 if (line.Length < 3) break;
-                line = line.Substring(1, line.Length - 2);
+                line = Encoding.DecodeLine(line.Substring(1, line.Length - 2));
                 sec = EnsureSection(line);
                 break;
               }
@@ -183,7 +186,7 @@ namespace Rendatro.IO
               {
                 if (null == sec) break;
                 string[] items = line.Split(new char[] { '=' }, StringSplitOptions.RemoveEmptyEntries);
-                sec[items[0].Trim()] = items[1].Trim();
+                sec[Encoding.DecodeLine(items[0])] = Encoding.DecodeLine(items[1]);
                 break;
               }
 

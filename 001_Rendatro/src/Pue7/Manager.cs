@@ -4,10 +4,7 @@ using System.IO;
 
 using Rendatro.Streaming;
 
-using Rendatro.Devices.PUE7.UserManagement;
-using Rendatro.Devices.PUE7.Users;
 using Rendatro.Devices.PUE7.Database;
-using Rendatro.Devices.PUE7.ScalePrinter;
 
 namespace Rendatro.Pue7
 {

@@ -454,7 +454,7 @@ namespace Rendatro.Pue7
         internal void DeleteScale()
         {
             connection.Disconnect();
-            System.IO.Directory.Delete(Path);
+            System.IO.Directory.Delete(Path, true);
         }
 
         /// <summary>

@@ -13,6 +13,11 @@ namespace Rendatro.Streaming
     /// <summary>
     /// odpowiedź
     /// </summary>
-    Response = 7
+    Response = 7,
+
+    /// <summary>
+    /// górna granica kierunków
+    /// </summary>
+    NetCount = Response
   }
 }

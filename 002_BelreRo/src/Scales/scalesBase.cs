@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using BelreRo;
 using System.Data.Odbc;
 
-using DRADEREX;
 
 
 

@@ -507,7 +507,7 @@ namespace Rendatro.Devices.PUE7
             if (text == null)
                 text = string.Empty;
 
-            RendatroFrame frame = BuildRequestSynch(SynchCommand.SendMsg, text, millisecondsShow.ToString());
+            RendatroFrame frame = BuildRequestSynch(SynchCommand.SendMessage, text, millisecondsShow.ToString());
 
             SynchContext context = new SynchContext(frame);
             this.SendAndWait(context, timeout);
@@ -523,7 +523,7 @@ namespace Rendatro.Devices.PUE7
             string sMax = thresholdMax.ToString().Replace(
                 CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, CultureInfo.InvariantCulture.NumberFormat.NumberDecimalSeparator);
 
-            RendatroFrame frame = BuildRequestSynch(SynchCommand.SetGoodsType, id.ToString(), sMin, sMax);
+            RendatroFrame frame = BuildRequestSynch(SynchCommand.SetGoods, id.ToString(), sMin, sMax);
 
             SynchContext context = new SynchContext(frame);
             this.SendAndWait(context, timeout);

@@ -5,7 +5,6 @@ using Rendatro.Streaming;
 using Rendatro.Devices.PUE7.Database;
 using Rendatro.Devices.PUE7.Synchronizer;
 using Rendatro.Communication;
-using Rendatro.Communication.Serial;
 
 namespace Rendatro.Devices.PUE7.Synchronizer
 {
@@ -46,6 +45,26 @@ namespace Rendatro.Devices.PUE7.Synchronizer
             CalibrationUnit2 = (Unit)reader.ReadByte();
 
             return true;
+        }
+
+        protected override void DoGetValues(SequentialStringList writer)
+        {
+            writer.Add(SerializedString(Identify));
+            writer.Add(SerializedString(SoftwareVersion));
+            writer.Add(FactoryNumber.ToString(invariant));
+            writer.Add(SerializedDateTime(CurrentTime).ToString(invariant));
+            writer.Add(((byte)CalibrationUnit).ToString(invariant));
+            writer.Add(((byte)CalibrationUnit2).ToString(invariant));
+        }
+
+        protected override void DoSetValues(SequentialStringList reader)
+        {
+            Identify = reader.GetNext();
+            SoftwareVersion = reader.GetNext();
+            FactoryNumber = int.Parse(reader.GetNext(), invariant);
+            CurrentTime = DateTime.FromBinary(long.Parse(reader.GetNext(), invariant));
+            CalibrationUnit = (Unit)byte.Parse(reader.GetNext(), invariant);
+            CalibrationUnit2 = (Unit)byte.Parse(reader.GetNext(), invariant);
         }
     }
 }

@@ -5,7 +5,6 @@ using Rendatro.Streaming;
 using Rendatro.Devices.PUE7.Database;
 using Rendatro.Devices.PUE7.Synchronizer;
 using Rendatro.Communication;
-using Rendatro.Communication.Serial;
 
 namespace Rendatro.Devices.PUE7.Synchronizer
 {
@@ -120,6 +119,71 @@ namespace Rendatro.Devices.PUE7.Synchronizer
             BarcodeTime = DateTime.FromBinary(reader.ReadInt64());
 
             return true;
+        }
+
+        protected override void DoGetValues(SequentialStringList writer)
+        {
+            writer.Add(((byte)mode).ToString(invariant));
+            writer.Add(platforma.ToString(invariant));
+            writer.Add(zakres.ToString(invariant));
+            writer.Add(((byte)unit).ToString(invariant));
+            writer.Add(precision.ToString(invariant));
+
+            writer.Add(SerializedString(masa));
+            writer.Add(tara.ToString("R", invariant));
+            writer.Add(isZero.ToString(invariant));
+            writer.Add(isStable.ToString(invariant));
+            writer.Add(masaWzorca.ToString("R", invariant));
+
+            writer.Add(min.ToString("R", invariant));
+            writer.Add(max.ToString("R", invariant));
+            writer.Add(((byte)landrynki).ToString(invariant));
+
+            writer.Add(idOper.ToString(invariant));
+            writer.Add(idTowar.ToString(invariant));
+            writer.Add(idKontrah.ToString(invariant));
+            writer.Add(idOpak.ToString(invariant));
+            writer.Add(idMagazSource.ToString(invariant));
+            writer.Add(idMagazDest.ToString(invariant));
+            writer.Add(idZlecenie.ToString(invariant));
+            writer.Add(SerializedString(NrSerii));
+
+            writer.Add(SerializedString(BarcodeValue));
+            writer.Add(SerializedDateTime(BarcodeTime).ToString(invariant));
+        }
+
+        protected override void DoSetValues(SequentialStringList reader)
+        {
+            mode = (Pue7Mode)byte.Parse(reader.GetNext(), invariant);
+            platforma = byte.Parse(reader.GetNext(), invariant);
+            zakres = byte.Parse(reader.GetNext(), invariant);
+            unit = (Unit)byte.Parse(reader.GetNext(), invariant);
+            precision = byte.Parse(reader.GetNext(), invariant);
+
+            masa = reader.GetNext();
+            tara = double.Parse(reader.GetNext(), invariant);
+            isZero = bool.Parse(reader.GetNext());
+            isStable = bool.Parse(reader.GetNext());
+            masaWzorca = double.Parse(reader.GetNext(), invariant);
+
+            min = double.Parse(reader.GetNext(), invariant);
+            max = double.Parse(reader.GetNext(), invariant);
+            landrynki = (ELandrynki)byte.Parse(reader.GetNext(), invariant);
+
+            idOper = uint.Parse(reader.GetNext(), invariant);
+            idTowar = uint.Parse(reader.GetNext(), invariant);
+            idKontrah = uint.Parse(reader.GetNext(), invariant);
+            idOpak = uint.Parse(reader.GetNext(), invariant);
+            idMagazSource = uint.Parse(reader.GetNext(), invariant);
+            idMagazDest = uint.Parse(reader.GetNext(), invariant);
+            idZlecenie = uint.Parse(reader.GetNext(), invariant);
+            NrSerii = reader.GetNext();
+
+            if (!reader.HasNext)
+                return;
+
+            BarcodeValue = reader.GetNext();
+            BarcodeTime = DateTime.FromBinary(long.Parse(reader.GetNext(), invariant));
         }
     }
 }
