@@ -49,6 +49,23 @@ namespace BelreRo.Tests
         }
 
         [Fact]
+        public void FixesLogWhatTheServerRefuses()
+        {
+            var box = new ListBox();
+            var fix = new DatabaseFix(box);
+
+            // the stand-in refuses the T-SQL "IF EXISTS ... DROP PROCEDURE", then runs the definition
+            fix.FixSP("sp_made", "CREATE TABLE sp_made (id bigint)");
+            Assert.True(fix.HasErrors);
+            Assert.Contains("SP:sp_made", box.Items.Cast<string>());
+            Assert.Equal(0L, data.ExecuteScalar(CnnString.Get(), "SELECT count(*) FROM sp_made"));
+
+            fix.ErrorList = "";
+            fix.sprawdz_kolumne("ew1_towary", "nowa", "int", "0");
+            Assert.StartsWith(" sprawdz_kolumne ERRORR ", fix.ErrorList);
+        }
+
+        [Fact]
         public void VersionIsStoredAndCheckedAgainstTheProgram()
         {
             var fix = new DatabaseFix();

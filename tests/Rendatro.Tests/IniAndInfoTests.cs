@@ -53,6 +53,25 @@ namespace Rendatro.Tests
         }
 
         [Fact]
+        public void SaveOnExitSavesWhenTheApplicationEnds()
+        {
+            string path = Path.GetTempFileName();
+            try
+            {
+                var ini = new IniFile(path, "", true);
+                ini.Set("Scale", "Port", "4001");
+                var form = new System.Windows.Forms.Form();
+                form.Shown += (sender, e) => form.Close();
+                System.Windows.Forms.Application.Run(form);
+                Assert.Equal("4001", new IniFile(path).Get("Scale", "Port"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void ColumnInfoListsColumnsInSequentialOrder()
         {
             SequentialItem[] columns = Manager.GetColumnInfo(TablesForRead.Goods);
