@@ -192,7 +192,8 @@ namespace Rendatro.Stubs
                 List<string> rows = Rows(table);
                 string value = fields.Length > 3 ? fields[3] : null;
                 int index;
-                switch ((OperationDB)int.Parse(fields[2]))
+                OperationDB operation = (OperationDB)int.Parse(fields[2]);
+                switch (operation)
                 {
                     case OperationDB.cmdCount:
                         param = rows.Count.ToString(CultureInfo.InvariantCulture);
@@ -201,7 +202,6 @@ namespace Rendatro.Stubs
                     case OperationDB.cmdReadByID:
                     case OperationDB.cmdDeleteByPosition:
                     case OperationDB.cmdDeleteByID:
-                        OperationDB operation = (OperationDB)int.Parse(fields[2]);
                         long number = long.Parse(value, CultureInfo.InvariantCulture);
                         bool byID = operation == OperationDB.cmdReadByID || operation == OperationDB.cmdDeleteByID;
                         index = byID ? IndexOfID(table, rows, number) : (number >= 0 && number < rows.Count ? (int)number : -1);

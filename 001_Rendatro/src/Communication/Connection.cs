@@ -10,7 +10,6 @@ namespace Rendatro.Communication
     public class Connection
     {
         private TcpClient client;
-        private NetworkStream stream;
         private StreamEncoder encoder;
         private readonly object sync = new object();
 
@@ -58,10 +57,7 @@ namespace Rendatro.Communication
             }
 
             lock (sync)
-            {
                 client = newClient;
-                stream = newClient.GetStream();
-            }
             Thread reader = new Thread(ReadLoop);
             reader.IsBackground = true;
             reader.Start(newClient);
@@ -74,7 +70,6 @@ namespace Rendatro.Communication
                 if (client != null)
                     client.Close();
                 client = null;
-                stream = null;
             }
         }
 
@@ -83,12 +78,12 @@ namespace Rendatro.Communication
         /// </summary>
         public bool SendConfirmed(byte[] data)
         {
-            NetworkStream current = stream;
-            if (current == null || !IsConnected)
+            TcpClient current = client;
+            if (current == null || !current.Connected)
                 return false;
             try
             {
-                current.Write(data, 0, data.Length);
+                current.GetStream().Write(data, 0, data.Length);
                 return true;
             }
             catch (Exception)
@@ -121,10 +116,7 @@ namespace Rendatro.Communication
             {
                 owner.Close();
                 if (client == owner)
-                {
                     client = null;
-                    stream = null;
-                }
             }
         }
     }
