@@ -48,12 +48,12 @@ namespace Rendatro.Tests
             return goods;
         }
 
-        // a terminal that holds what the CSV files of another scale hold
+        // a terminal that holds what the CSV files of another scale hold; goods ids 1, 3, 5...
         private void FillTerminal(int goods, int weights)
         {
             Scale source = NewScale("terminal-source", port);
             for (int i = 0; i < goods; i++)
-                AddGoods(source, "goods " + i);
+                AddGoods(source, "goods " + i).id = (uint)(2 * i + 1);
             for (int i = 0; i < weights; i++)
                 ((TableWeights)source.Tables[TablesForRead.Weights]).AddNewRecord().NettoAct_Value = 1.5 + i;
             source.Tables[TablesForRead.Goods].Update();
@@ -92,6 +92,7 @@ namespace Rendatro.Tests
             Table goods = scale.Tables["Goods"];
             Assert.Equal("goods 1", ((GoodsRecord[])goods.RowsTyped())[1].name);
             Assert.Equal(1.5, ((WeightRecord[])scale.Tables[TablesForRead.Weights].RowsTyped())[0].NettoAct_Value);
+            Assert.Equal(4u, ((TableGoods)goods).AddNewRecord().id);
             goods.ClearRows();
             Assert.Equal(2, goods.Fill());
             Assert.False(scale.Connection.IsConnected);

@@ -335,7 +335,7 @@ namespace Rendatro.Pue7
         {
 	        lock (Rows)
             {
-                this.Rows.rows.Add(row as recordType);
+                this.AddRow(row as recordType);
             }
         }
 
