@@ -138,6 +138,7 @@ namespace BelreRo
                 }
                 catch (Exception exc)
                 {
+                    HasErrors = true;
                     ErrorList = ErrorList + " sprawdz_kolumne ERRORR " + exc.Message + "   " + local_dopisek + "\n";
                 }
 
@@ -157,9 +158,10 @@ namespace BelreRo
 
                 }
             }
-            catch (Exception)
+            catch (Exception exc)
             {
-                ;
+                HasErrors = true;
+                ErrorList = ErrorList + " sprawdz_kolumne ERRORR " + exc.Message + "\n";
             }
         }
 
@@ -170,7 +172,7 @@ namespace BelreRo
             ErrorList = "";
             DateTime l_start = System.DateTime.Now;    
             readAndRunSql(filePath);
-            ErrorList = ErrorList + Microsoft.VisualBasic.DateAndTime.DateDiff(Microsoft.VisualBasic.DateInterval.Second,System.DateTime.Now, l_start,Microsoft.VisualBasic.FirstDayOfWeek.Sunday,Microsoft.VisualBasic.FirstWeekOfYear.Jan1);
+            ErrorList = ErrorList + Microsoft.VisualBasic.DateAndTime.DateDiff(Microsoft.VisualBasic.DateInterval.Second,l_start, System.DateTime.Now,Microsoft.VisualBasic.FirstDayOfWeek.Sunday,Microsoft.VisualBasic.FirstWeekOfYear.Jan1);
             WriteToTexttLogDyn(ErrorList);
             ErrorList = "";
 
@@ -712,7 +714,7 @@ SELECT     dbo.wagi.nazwa AS Waga, dbo.kontrole.Numer, dbo.kontrole.strnumer, db
                       dbo.kontrole.qn, dbo.kontrole.T1, dbo.kontrole.status, dbo.users.imie + ' ' + dbo.users.nazwisko AS oper, dbo.towary.kod AS kor_tow, 
                       dbo.towary.nazwa AS tow_nazwa, (dbo.kontrole.T1 + dbo.kontrole.T1) / (6 * dbo.kontrole.odch_st) AS cp, 
                       dbo.kontrole.qn - dbo.kontrole.T1 AS DGT, dbo.kontrole.qn + dbo.kontrole.T1 AS GGT, (dbo.kontrole.qn + dbo.kontrole.T1 - dbo.kontrole.srednia) 
-                      / (3 * dbo.kontrole.odch_st) AS CPK1, (dbo.kontrole.srednia - dbo.kontrole.qn - dbo.kontrole.T1) / (3 * dbo.kontrole.odch_st) AS CPK2, 
+                      / (3 * dbo.kontrole.odch_st) AS CPK1, (dbo.kontrole.srednia - dbo.kontrole.qn + dbo.kontrole.T1) / (3 * dbo.kontrole.odch_st) AS CPK2, 
                       CASE WHEN (dbo.kontrole.qn + dbo.kontrole.T1 - dbo.kontrole.srednia) / (3 * dbo.kontrole.odch_st) 
                       > (dbo.kontrole.srednia - dbo.kontrole.qn + dbo.kontrole.T1) / (3 * dbo.kontrole.odch_st) THEN (dbo.kontrole.srednia - dbo.kontrole.qn + dbo.kontrole.T1) 
                       / (3 * dbo.kontrole.odch_st) ELSE (dbo.kontrole.qn + dbo.kontrole.T1 - dbo.kontrole.srednia) / (3 * dbo.kontrole.odch_st) END AS CPK, 
@@ -1523,7 +1525,7 @@ FROM         dbo.rec_szczegoly_zlecenia INNER JOIN
             local_sql =
 @"CREATE VIEW [dbo].[RS_V_ZLECENIA_SIATKA_NAGLOWEK]
 AS
-SELECT     dbo.ew1_zlecenie.id, dbo.ew1_zlecenie.symbol_zlecenia AS Symbol, dbo.ew1_kontrahenci.nazwa AS Kontrahent, ew1_magazyny_info_1.nazwa AS Zrodlo, 
+SELECT     dbo.ew1_zlecenie.id, dbo.ew1_zlecenie.symbol_zlecenia AS Symbol, dbo.ew1_kontrahenci.nazwa AS Kontrahent, ew1_magazyny_info_2.nazwa AS Zrodlo, 
                       ew1_magazyny_info_1.nazwa AS Cel, dbo.ew1_op_brygady.nazwa AS Brygada, dbo.ew1_zlecenie.data_wyst, dbo.ew1_zlecenie.data_zakonczenia, 
                       dbo.ew1_zlecenie.wystawiajacy, dbo.ew1_zlecenie_status.nazwa AS status, dbo.ew1_zlecenie.PartiaNr, dbo.ew1_zlecenie.licznik_wazen, 
                       dbo.ew1_zlecenie_status.id AS status_id, dbo.ew1_op_brygady.id AS brygada_id, dbo.ew1_zlecenie.uwagi, dbo.ew1_zlecenie.zerowano, 
@@ -1618,7 +1620,7 @@ declare @ile int
 				WHERE articles_id=@articles_id AND mags_id=@mags_id  AND seria=@kod_serii 
 				IF @ILE>0 
 				begin					
-					UPDATE dbo.mags_articles set state_articles = state_articles + @value ,mags_in=mags_in + @value
+					UPDATE dbo.mags_articles set state_articles = state_articles + @value ,mags_in=ISNULL(mags_in,0) + @value
 					WHERE mags_id=@mags_id  and articles_id=@articles_id AND seria=@kod_serii  
 				end 	
 				ELSE
@@ -1724,7 +1726,7 @@ BEGIN
 insert into dbo.ew1_trans_wystapienie (data_startu,symbol_wyst_tranz,id_operatora,id_wagi,id_kontr,typ,zrodlo,cel,id_zlecenie)
 values (getdate(), @symbol_wyst_tranz,@id_operatora,@id_wagi,@id_kontr,@typ,@zrodlo,@cel,@id_zlec)
 
- SELECT @newId=IDENT_CURRENT('ew1_trans_wystapienie')
+ SELECT @newId=SCOPE_IDENTITY()
 
 
 END";
@@ -1909,9 +1911,8 @@ if @id_towar is null set @id_towar=0
 
 insert into dbo.ew1_wazenia (id_trans_wystapienia,data_czas, id_towar,id_waga,
 id_operator,masa_calkowita,cel,zrodlo,zlecenie_rec_id,masa_z_reki)
-values (@id_trans_wystapienia,getdate(),@id_towar,1,@id_operator,
+values (@id_trans_wystapienia,getdate(),@id_towar,ISNULL(@id_waga,1),@id_operator,
 @suma_wazen_w_zleceniu,@cel,0,@zlecenie_id,1)
-set 
 END";
             FixSP("rec_zlecenie_ended",local_sql);
 

@@ -16,7 +16,7 @@ namespace BelreRo.Tests
         public void ArticleLookUpsGiveTheSampleValues()
         {
             Assert.Equal("Maka pszenna", Article.GetName(1));
-            Assert.Equal("Cukier", Article.GetName("CU"));
+            Assert.Equal("Cukier", Article.GetName("CU002"));
             Assert.Equal("CU002", Article.GetCode(2));
             Assert.Equal("MK001", Article.GetSkod(1));
             Assert.Equal(2L, Article.GetId("CU002"));

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Text;
+using Rendatro.Devices.PUE7;
+using Rendatro.Devices.PUE7.Database;
 using Rendatro.Streaming;
 using Xunit;
 
@@ -34,6 +37,21 @@ namespace Rendatro.Tests
             Assert.Equal(-1, frame.AsResponse.Value);
             Assert.False(frame.AsResponse.IsOK);
             Assert.True(RendatroFrame.Create(FrameDirection.Response, 1, "3", "1", "0").AsResponse.IsOK);
+            Assert.Null(new DatabaseResponse(RendatroFrame.Create(FrameDirection.Response, 1, "2", "10", "0")).Param);
+        }
+
+        [Fact]
+        public void EncoderSkipsBytesBeforeAFrameAndKeepsEveryFrameOfTheBuffer()
+        {
+            var encoder = new PUE7Encoder();
+            var received = new List<int>();
+            encoder.ReceivedFrame += (frame, outOfContext) => received.Add((int)frame.Direction);
+            string request = RendatroFrame.Create(FrameDirection.Request, 1, "2", "10", "6").Content.AsString;
+            string response = RendatroFrame.Create(FrameDirection.Response, 1, "2", "10", "6", "0").Content.AsString;
+
+            encoder.Receive(Encoding.UTF8.GetBytes("noise\r\n" + response));
+            encoder.Receive(Encoding.UTF8.GetBytes(request + response));
+            Assert.Equal(new[] { (int)FrameDirection.Response, (int)FrameDirection.Request, (int)FrameDirection.Response }, received);
         }
 
         [Theory]

@@ -80,8 +80,6 @@ namespace Rendatro.Tests
 
             var binary = (SequentialSerializer)Activator.CreateInstance(type);
             Assert.True(binary.Serializer.Deserialize(record.Serializer.Serialize()));
-            if (binary is WeightRecord)
-                ((WeightRecord)binary).PlatformNo -= 1; // the terminal counts platforms from 0
             Assert.Equal(values, binary.Serializer.GetValues());
         }
 
@@ -104,6 +102,12 @@ namespace Rendatro.Tests
             Assert.Equal(8u, oldStatus.idZlecenie);
             Assert.Equal("S1", oldStatus.NrSerii);
             Assert.Null(oldStatus.BarcodeValue);
+
+            byte[] badDate = new byte[64];
+            for (int i = 4; i < 11; i++)
+                badDate[i] = 0xFF;
+            badDate[11] = 0x3F; // ticks past DateTime.MaxValue
+            Assert.Throws<InvalidDataException>(() => SequentialSerializer.Create<WeightRecord>(badDate));
         }
 
         [Fact]
@@ -119,6 +123,12 @@ namespace Rendatro.Tests
             Assert.Equal(2048, goods.maskaWyjscDozowania);
             Assert.True(goods.WyjscDozowania.Out12);
             Assert.Equal("100000000000", goods.WyjscDozowania.ToString());
+
+            var copy = new GoodsRecord();
+            copy.WyjscDozowania = goods.WyjscDozowania;
+            copy.WyjscDozowaniaFast = goods.WyjscDozowaniaFast;
+            Assert.True(copy.WyjscDozowania.Out12);
+            Assert.Equal(1, copy.maskaWyjscDozowaniaSzybkiego);
         }
     }
 }

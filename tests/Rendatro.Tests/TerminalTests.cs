@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using Rendatro.Communication;
 using Rendatro.Devices.PUE7.Database;
 using Rendatro.Devices.PUE7.Synchronizer;
@@ -75,6 +77,7 @@ namespace Rendatro.Tests
         {
             FillTerminal(2, 1);
             Scale scale = NewScale("download", port);
+            ((TableOperators)scale.Tables[TablesForRead.Operators]).AddNewRecord();
             var states = new List<string>();
             EventHandler<ProgressEventArgs> progress = (s, e) => states.Add(e.Table.Name + ":" + e.State + ":" + e.Value + "/" + e.MaxValue);
             Manager.Progress += progress;
@@ -93,6 +96,7 @@ namespace Rendatro.Tests
             Assert.Equal("goods 1", ((GoodsRecord[])goods.RowsTyped())[1].name);
             Assert.Equal(1.5, ((WeightRecord[])scale.Tables[TablesForRead.Weights].RowsTyped())[0].NettoAct_Value);
             Assert.Equal(4u, ((TableGoods)goods).AddNewRecord().id);
+            Assert.Equal(0, scale.Tables[TablesForRead.Operators].RowsCount());
             goods.ClearRows();
             Assert.Equal(2, goods.Fill());
             Assert.False(scale.Connection.IsConnected);
@@ -156,13 +160,57 @@ namespace Rendatro.Tests
 
                 Assert.True(scale.EraseTable("Goods"));
                 Assert.Equal(0L, scale.Provider.RequestDB.Count(TablesForRead.Goods, 1000).Response.Param);
-                Assert.Throws<ArgumentException>(() => scale.Upload(false, scale.Tables[TablesForRead.Weights]));
             }
             finally
             {
                 Manager.Scales.DisconnectAll();
             }
+            Assert.Throws<ArgumentException>(() => scale.Upload(false, scale.Tables[TablesForRead.Weights]));
             Assert.False(scale.Connection.IsConnected);
+        }
+
+        // a terminal that takes every database request but refuses to store the table (Update)
+        private static int TerminalRefusingUpdate()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
+            {
+                using (TcpClient client = listener.AcceptTcpClient())
+                {
+                    listener.Stop();
+                    var reader = new StreamReader(client.GetStream(), Encoding.UTF8);
+                    string line;
+                    while ((line = reader.ReadLine()) != null)
+                    {
+                        string[] fields = RendatroFrame.Create(line + "\r\n").Fields;
+                        string state = fields[2] == ((int)OperationDB.cmdUpdate).ToString() ? "-1" : "0";
+                        byte[] answer = RendatroFrame.Create(FrameDirection.Response, 1, fields[0], fields[1], fields[2], state).Content.AsBinary;
+                        client.GetStream().Write(answer, 0, answer.Length);
+                    }
+                }
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)listener.LocalEndpoint).Port;
+        }
+
+        [Fact]
+        public void UploadAndEraseFailWhenTheTerminalDoesNotStoreTheTable()
+        {
+            Scale scale = NewScale("refused", TerminalRefusingUpdate());
+            var silent = new List<TablesForRead>();
+            scale.WagaNieOdpowiada += (waga, table) => silent.Add(table);
+            AddGoods(scale, "flour");
+            scale.Connection.Connect();
+            try
+            {
+                Assert.False(scale.Upload(false, TablesReadWrite.Goods));
+                Assert.False(scale.EraseTable(TablesReadWrite.Goods));
+            }
+            finally
+            {
+                scale.Connection.Disconnect();
+            }
+            Assert.Equal(new[] { TablesForRead.Goods }, silent.ToArray());
         }
 
         [Fact]

@@ -98,7 +98,7 @@ namespace Rendatro.IO
           result = File.ReadAllLines(path);
         }
         catch
-        { }
+        { throw; }
         return result;
       }
 

@@ -202,17 +202,22 @@ namespace Rendatro.Pue7
                 return false;
 
             bool result = true;
-            foreach (Table table in tables)
+            try
             {
-                if (-1 == DownloadInternal(table, updateFile))
+                foreach (Table table in tables)
                 {
-                    result = false;
-                    break;
+                    if (-1 == DownloadInternal(table, updateFile))
+                    {
+                        result = false;
+                        break;
+                    }
                 }
             }
-
-            if (!wasOpened)
-                connection.Disconnect();
+            finally
+            {
+                if (!wasOpened)
+                    connection.Disconnect();
+            }
 
             return result;
         }
@@ -233,7 +238,12 @@ namespace Rendatro.Pue7
             System.Diagnostics.Debug.Print("DownloadInternal->Table: {0} Count: {1}", table.TableID, count);
 
             if (count < 1)
+            {
+                table.ClearRows();
+                if (updateFile)
+                    table.Update();
                 return 0;
+            }
 
             // Create ProgressEventArgs to indicate state of data received
             ProgressEventArgs eventArgs = new ProgressEventArgs(table, ProgressEventArgs.ProgressDirection.Download, count);
@@ -255,7 +265,8 @@ namespace Rendatro.Pue7
                     string data = (string)context.Response.Param;
                     byte[] input = Rendatro.Streaming.Utility.Base64Decode(data);
                     var rowData = table.InternalNewRow();
-                    rowData.Serializer.Deserialize(input);
+                    if (!rowData.Serializer.Deserialize(input))
+                        return -1;
                     table.InternalAddRow(rowData);
 
                     // Next #
@@ -350,17 +361,22 @@ namespace Rendatro.Pue7
                 return false;
 
             bool result = true;
-            foreach (Table table in tables)
+            try
             {
-                if (-1 == UploadInternal(table, fromFile))
+                foreach (Table table in tables)
                 {
-                    result = false;
-                    break;
+                    if (-1 == UploadInternal(table, fromFile))
+                    {
+                        result = false;
+                        break;
+                    }
                 }
             }
-
-            if (!wasOpened)
-                connection.Disconnect();
+            finally
+            {
+                if (!wasOpened)
+                    connection.Disconnect();
+            }
 
             return result;
         }
@@ -419,6 +435,12 @@ namespace Rendatro.Pue7
 
                 // Stage 4. Push change to the database memory
                 context = encoder.RequestDB.Update(tid, 3000);
+                if (context.Response == null || !context.IsResponseOK())
+                {
+                    System.Diagnostics.Debug.Print("UploadInternal.Err->Table: {0} Update.ResponseState: {1}", tid, context.ResponseState);
+                    OnWagaNieOdpowiada((TablesForRead)table.TableID);
+                    return -1;
+                }
 
                 // Send ProgressEventArgs
                 eventArgs.State = ProgressEventArgs.ProgressState.Complete;
@@ -439,7 +461,7 @@ namespace Rendatro.Pue7
                 return false;
 
             context = encoder.RequestDB.Update(tableID, 3000);
-            return true;
+            return context.Response != null && context.IsResponseOK();
         }
         /// <summary>
         /// Does as the EraseTable(TablesReadWrite tableID) but for specified table by name.

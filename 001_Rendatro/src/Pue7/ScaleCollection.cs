@@ -50,8 +50,6 @@ namespace Rendatro.Pue7
             if (string.IsNullOrEmpty(name))
                 throw new ArgumentNullException("name");
 
-            Directory.CreateDirectory(System.IO.Path.Combine(Path, name));
-
             if (string.IsNullOrEmpty(connectionString))
                 throw new ArgumentNullException("connectionString");
 
@@ -60,6 +58,8 @@ namespace Rendatro.Pue7
 
             if (names.Contains(name))
                 throw new ArgumentException("Waga o tej nazwie juz istnieje.", "name");
+
+            Directory.CreateDirectory(System.IO.Path.Combine(Path, name));
 
             Scale scale = new Scale(Path, name, address, connectionString);
             scales.Add(scale);

@@ -117,7 +117,7 @@ namespace Rendatro.Pue7
 
         bool IListSource.ContainsListCollection
         {
-            get { return true; }
+            get { return false; }
         }
 
         System.Collections.IList IListSource.GetList()

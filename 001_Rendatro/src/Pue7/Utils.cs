@@ -13,7 +13,7 @@ namespace Rendatro.Pue7
         /// </summary>
         public static bool ValidateRealDirectoryName(string name)
         {
-            if (string.IsNullOrEmpty(name))
+            if (string.IsNullOrEmpty(name) || name.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
                 return false;
             DirectoryInfo di = null;
             try

@@ -166,7 +166,7 @@ namespace Rendatro.Streaming
             if (content == null)
                 throw new FrameException(FrameError.ArgumentIsNull, null, "content");
 
-            if (content.Length < 9)
+            if (content.Length < 8)
                 throw new FrameException(FrameError.OutOfRange, "content.Length is too short", "content");
 
             if (!content.EndsWith(EndOfFrame))

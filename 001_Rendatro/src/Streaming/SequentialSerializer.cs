@@ -50,7 +50,8 @@ namespace Rendatro.Streaming
 				throw new ArgumentNullException("input");
 
 			T sd = Activator.CreateInstance<T>();
-			sd.Serializer.Deserialize(input);
+			if (!sd.Serializer.Deserialize(input))
+				throw new InvalidDataException("Input can't be deserialized");
 			return sd;
 		}
 
@@ -118,7 +119,7 @@ namespace Rendatro.Streaming
 			}
 			catch (Exception)
 			{
-				return new byte[0];
+				throw;
 			}
 			finally
 			{

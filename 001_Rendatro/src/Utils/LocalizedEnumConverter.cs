@@ -95,6 +95,8 @@ namespace Rendatro.Utils
 
                     if (mappingNames.ContainsKey(val.Trim()))
                         strList.Add(mappingNames[val.Trim()].Localized);
+                    else
+                        strList.Add(val.Trim());
                 }
 
                 return string.Join(", ", strList.ToArray());
@@ -155,7 +157,7 @@ namespace Rendatro.Utils
             foreach (string name in System.Enum.GetNames(enumType))
             {
                 MappingItem mItem = new MappingItem(name, AttributeLocalizer.Localize(null, name));
-                this.Add(mItem.Original, mItem);
+                this[mItem.Original] = mItem;
                 if(ContainsKey(mItem.Localized) == false)
                     this.Add(mItem.Localized, mItem);
             }

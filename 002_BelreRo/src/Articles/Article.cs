@@ -83,7 +83,7 @@ namespace BelreRo.Articles
         {
             string zwrot = "";
             DataAccess da = new DataAccess();
-            SqlDataReader dr = da.GetDataReader(CnnString.Get(), "SELECT nazwa FROM  dbo.ew1_towary WHERE skod like '" + Escape(skod) + "%'");
+            SqlDataReader dr = da.GetDataReader(CnnString.Get(), "SELECT nazwa FROM  dbo.ew1_towary WHERE skod ='" + Escape(skod) + "'");
             if (dr.HasRows)
             {
                 dr.Read();

@@ -207,9 +207,7 @@ namespace Rendatro.Devices.PUE7
             {
                 string content = buffer.ToString();
 
-                int idxStart = content.IndexOf('\u0007');
-                if (idxStart < 0)
-                    idxStart = content.IndexOf('\u0006');
+                int idxStart = content.IndexOfAny(new char[] { '\u0007', '\u0006' });
 
                 if (idxStart < 0)
                 {
@@ -225,9 +223,7 @@ namespace Rendatro.Devices.PUE7
 
                 if (idxEnd < idxStart)
                 {
-                    buffer.Remove(idxEnd, buffer.Length - idxEnd);
-                    if (idxEnd == 0)
-                        return;
+                    buffer.Remove(0, idxEnd + "\r\n".Length);
                 }
                 else
                 {

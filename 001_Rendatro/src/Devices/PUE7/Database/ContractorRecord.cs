@@ -81,7 +81,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static ContractorRecord Create(byte[] input)
         {
             ContractorRecord inst = new ContractorRecord();
-            inst.Serializer.Deserialize(input);
+            if (!inst.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return inst;
         }
 

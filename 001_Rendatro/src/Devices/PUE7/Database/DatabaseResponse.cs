@@ -37,7 +37,7 @@ namespace Rendatro.Devices.PUE7.Database
     {
       get
       {
-        if (Base.Fields.Length == 4) return null;
+        if (Base.Fields.Length <= 4) return null;
         var value = ToInt64(Base.Fields[3]);
         if (null != value) return value.Value;
         return Base.Fields[3];

@@ -16,7 +16,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static GoodsRecord Create(byte[] input)
         {
             GoodsRecord newRecord = new GoodsRecord();
-            newRecord.Serializer.Deserialize(input);
+            if (!newRecord.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return newRecord;
         }
 
@@ -381,7 +382,7 @@ namespace Rendatro.Devices.PUE7.Database
                 if (value == null)
                     return;
 
-                _WyjscDozowania = null;
+                maskaWyjscDozowania = Convert.ToInt32(value.ToString(), 2);
             }
         }
 
@@ -397,7 +398,7 @@ namespace Rendatro.Devices.PUE7.Database
                 if (value == null)
                     return;
 
-                _WyjscDozowaniaFast = null;
+                maskaWyjscDozowaniaSzybkiego = Convert.ToInt32(value.ToString(), 2);
             }
         }
 

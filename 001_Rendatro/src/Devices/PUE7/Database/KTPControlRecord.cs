@@ -12,7 +12,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static KTPControlRecord Create(byte[] input)
         {
             KTPControlRecord result = new KTPControlRecord();
-            result.Serializer.Deserialize(input);
+            if (!result.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return result;
         }
         [Sequential(0)]

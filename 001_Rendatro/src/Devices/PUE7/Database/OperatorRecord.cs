@@ -19,7 +19,8 @@ namespace Rendatro.Devices.PUE7.Database
 		public static OperatorRecord Create(byte[] input)
 		{
 			OperatorRecord record = new OperatorRecord();
-			record.Serializer.Deserialize(input);
+			if (!record.Serializer.Deserialize(input))
+				throw new InvalidDataException("Input can't be deserialized");
 			return record;
 		}
 

@@ -43,7 +43,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static PackageRecord Create(byte[] input)
         {
             PackageRecord inst = new PackageRecord();
-            inst.Serializer.Deserialize(input);
+            if (!inst.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return inst;
         }
 

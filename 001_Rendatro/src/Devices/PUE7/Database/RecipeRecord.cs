@@ -20,7 +20,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static RecipeRecord Create(byte[] input)
         {
             RecipeRecord record = new RecipeRecord();
-            record.Serializer.Deserialize(input);
+            if (!record.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return record;
         }
 

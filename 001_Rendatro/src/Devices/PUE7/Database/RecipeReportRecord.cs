@@ -12,7 +12,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static RecipeReportRecord Create(byte[] input)
         {
             RecipeReportRecord result = new RecipeReportRecord();
-            result.Serializer.Deserialize(input);
+            if (!result.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return result;
         }
 

@@ -43,7 +43,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static StockroomRecord Create(byte[] input)
         {
             StockroomRecord inst = new StockroomRecord();
-            inst.Serializer.Deserialize(input);
+            if (!inst.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return inst;
         }
 

@@ -35,7 +35,8 @@ namespace Rendatro.Devices.PUE7.Database
         public static UniversalVariableRecord Create(byte[] input)
         {
             UniversalVariableRecord inst = new UniversalVariableRecord();
-            inst.Serializer.Deserialize(input);
+            if (!inst.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return inst;
         }
 

@@ -47,7 +47,8 @@ namespace Rendatro.Devices.PUE7.Database
 		public static WeightRecord Create(byte[] input)
 		{
 			WeightRecord record = new WeightRecord();
-			record.Serializer.Deserialize(input);
+			if (!record.Serializer.Deserialize(input))
+				throw new InvalidDataException("Input can't be deserialized");
 			return record;
 		}
 
@@ -274,7 +275,7 @@ namespace Rendatro.Devices.PUE7.Database
 			writer.Write((byte)NettoCal_Unit);
 			writer.Write(NettoCal_Precision);
 			writer.Write(Tare);
-			writer.Write(PlatformNo);
+			writer.Write((byte)(PlatformNo - 1));
 			writer.Write((byte)landrynki);
 			writer.Write(idOper);
 			writer.Write(idTowar);

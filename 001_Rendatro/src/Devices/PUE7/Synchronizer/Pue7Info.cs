@@ -20,7 +20,8 @@ namespace Rendatro.Devices.PUE7.Synchronizer
         public static Pue7Info Create(byte[] input)
         {
             Pue7Info new_status = new Pue7Info();
-            new_status.Serializer.Deserialize(input);
+            if (!new_status.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return new_status;
         }
 

@@ -41,7 +41,8 @@ namespace Rendatro.Devices.PUE7.Synchronizer
         public static Pue7Status Create(byte[] input)
         {
             Pue7Status new_status = new Pue7Status();
-            new_status.Serializer.Deserialize(input);
+            if (!new_status.Serializer.Deserialize(input))
+                throw new InvalidDataException("Input can't be deserialized");
             return new_status;
         }
 

@@ -34,7 +34,7 @@ namespace Rendatro.Devices.PUE7.Synchronizer
         {
             get 
             {
-                if (this.Base.Fields.Length == 3) return null;
+                if (this.Base.Fields.Length <= 3) return null;
                 return this.Base.Fields[2]; 
             }
         }
