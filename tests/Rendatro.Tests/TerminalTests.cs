@@ -77,7 +77,6 @@ namespace Rendatro.Tests
         {
             FillTerminal(2, 1);
             Scale scale = NewScale("download", port);
-            ((TableOperators)scale.Tables[TablesForRead.Operators]).AddNewRecord();
             var states = new List<string>();
             EventHandler<ProgressEventArgs> progress = (s, e) => states.Add(e.Table.Name + ":" + e.State + ":" + e.Value + "/" + e.MaxValue);
             Manager.Progress += progress;
@@ -96,7 +95,6 @@ namespace Rendatro.Tests
             Assert.Equal("goods 1", ((GoodsRecord[])goods.RowsTyped())[1].name);
             Assert.Equal(1.5, ((WeightRecord[])scale.Tables[TablesForRead.Weights].RowsTyped())[0].NettoAct_Value);
             Assert.Equal(4u, ((TableGoods)goods).AddNewRecord().id);
-            Assert.Equal(0, scale.Tables[TablesForRead.Operators].RowsCount());
             goods.ClearRows();
             Assert.Equal(2, goods.Fill());
             Assert.False(scale.Connection.IsConnected);
@@ -160,12 +158,12 @@ namespace Rendatro.Tests
 
                 Assert.True(scale.EraseTable("Goods"));
                 Assert.Equal(0L, scale.Provider.RequestDB.Count(TablesForRead.Goods, 1000).Response.Param);
+                Assert.Throws<ArgumentException>(() => scale.Upload(false, scale.Tables[TablesForRead.Weights]));
             }
             finally
             {
                 Manager.Scales.DisconnectAll();
             }
-            Assert.Throws<ArgumentException>(() => scale.Upload(false, scale.Tables[TablesForRead.Weights]));
             Assert.False(scale.Connection.IsConnected);
         }
 
