@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Net;
 
 namespace Rendatro.Communication
 {
@@ -40,7 +41,7 @@ namespace Rendatro.Communication
                 return false;
 
             return int.TryParse(parts[2].Trim(), NumberStyles.None, CultureInfo.InvariantCulture, out port)
-                && port > 0 && port <= 65535;
+                && port > 0 && port <= IPEndPoint.MaxPort;
         }
     }
 }

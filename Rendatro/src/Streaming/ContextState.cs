@@ -1,7 +1,7 @@
 namespace Rendatro.Streaming
 {
 	/// <summary>
-	/// Kod stanu po wykonaniu szregu poleceń.
+	/// Kod stanu po wykonaniu szeregu poleceń.
 	/// </summary>
 	public enum ContextState : int
 	{

@@ -45,7 +45,7 @@ namespace Rendatro.Devices.PUE7
         {
             if (frame.Direction != FrameDirection.Response)
             {
-                this.FrameOutOfConext(frame);
+                this.FrameOutOfContext(frame);
                 return;
             }
 
@@ -54,9 +54,9 @@ namespace Rendatro.Devices.PUE7
             lock (this.syncCurrentContext)
             {
                 if (this.currentContext == null)
-                    this.FrameOutOfConext(frame);
+                    this.FrameOutOfContext(frame);
                 else if (this.currentContext.Request.Fields[0] != frame.Fields[0])
-                    this.FrameOutOfConext(frame);
+                    this.FrameOutOfContext(frame);
                 else
                 {
                     int length;
@@ -74,7 +74,7 @@ namespace Rendatro.Devices.PUE7
 
                     if (this.currentContext.Request.Fields.Length < length ||
                         frame.Fields.Length < length)
-                        this.FrameOutOfConext(frame);
+                        this.FrameOutOfContext(frame);
                     else
                     {
                         bool equals = true;
@@ -96,7 +96,7 @@ namespace Rendatro.Devices.PUE7
                         }
                         else
                         {
-                            this.FrameOutOfConext(frame);
+                            this.FrameOutOfContext(frame);
                         }
                     }
                 }
@@ -125,7 +125,7 @@ namespace Rendatro.Devices.PUE7
 
         }
 
-        void FrameOutOfConext(RendatroFrame frame)
+        void FrameOutOfContext(RendatroFrame frame)
         {
             if (ReceivedFrame != null)
                 ReceivedFrame(frame, true);
@@ -207,7 +207,7 @@ namespace Rendatro.Devices.PUE7
             {
                 string content = buffer.ToString();
 
-                int idxStart = content.IndexOfAny(new char[] { '\u0007', '\u0006' });
+                int idxStart = content.IndexOfAny(new char[] { (char)FrameDirection.Response, (char)FrameDirection.Request });
 
                 if (idxStart < 0)
                 {
@@ -215,7 +215,7 @@ namespace Rendatro.Devices.PUE7
                     break;
                 }
 
-                int idxEnd = content.IndexOf("\r\n");
+                int idxEnd = content.IndexOf(RendatroFrame.EndOfFrame);
                 if (idxEnd < 0)
                 {
                     break;
@@ -223,12 +223,12 @@ namespace Rendatro.Devices.PUE7
 
                 if (idxEnd < idxStart)
                 {
-                    buffer.Remove(0, idxEnd + "\r\n".Length);
+                    buffer.Remove(0, idxEnd + RendatroFrame.EndOfFrame.Length);
                 }
                 else
                 {
-                    string frameContent = buffer.ToString(idxStart, idxEnd - idxStart + "\r\n".Length);
-                    buffer.Remove(0, idxEnd + "\r\n".Length);
+                    string frameContent = buffer.ToString(idxStart, idxEnd - idxStart + RendatroFrame.EndOfFrame.Length);
+                    buffer.Remove(0, idxEnd + RendatroFrame.EndOfFrame.Length);
 
                     try
                     {

@@ -411,7 +411,7 @@ namespace Rendatro.Devices.PUE7.Database
         #region methods
         protected override void DoSerialize(BinaryWriter writer)
         {
-            // serialize all oredord properties.
+            // serialize all ordered properties.
             writer.Write(SerializedString(name));
             writer.Write(SerializedString(code));
             writer.Write(codeEan13);

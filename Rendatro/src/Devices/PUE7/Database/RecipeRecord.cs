@@ -8,7 +8,7 @@ namespace Rendatro.Devices.PUE7.Database
 {
     public class RecipeRecord : SequentialSerializer
     {
-        uint AutomeProgramID = 0;        
+        uint id = 0;        
         string name = string.Empty;
         string code = string.Empty;
 
@@ -38,8 +38,8 @@ namespace Rendatro.Devices.PUE7.Database
         [Sequential(0)]
         public uint ID
         {
-            get { return this.AutomeProgramID; }
-            set { this.AutomeProgramID = value; }
+            get { return this.id; }
+            set { this.id = value; }
         }
 
         [Sequential(1)]

@@ -19,10 +19,10 @@ namespace Rendatro.Devices.PUE7.Synchronizer
 
         public static Pue7Info Create(byte[] input)
         {
-            Pue7Info new_status = new Pue7Info();
-            if (!new_status.Serializer.Deserialize(input))
+            Pue7Info new_info = new Pue7Info();
+            if (!new_info.Serializer.Deserialize(input))
                 throw new InvalidDataException("Input can't be deserialized");
-            return new_status;
+            return new_info;
         }
 
 

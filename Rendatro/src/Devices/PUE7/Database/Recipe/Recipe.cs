@@ -66,7 +66,7 @@ namespace Rendatro.Devices.PUE7.Database.Recipe
                 Skladniki.Add(Skladnik.CreateFromBinaryReader(reader));
             }
 
-            return true; ;
+            return true;
         }
 
 
