@@ -92,14 +92,7 @@ namespace Rendatro.IO
       public static string[] ReadAllLines(string path)
       {
         if (!File.Exists(path)) return null;
-        var result = (string[])null;
-        try
-        {
-          result = File.ReadAllLines(path);
-        }
-        catch
-        { throw; }
-        return result;
+        return File.ReadAllLines(path);
       }
 
       public static LineType CheckLine(string line)

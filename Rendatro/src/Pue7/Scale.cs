@@ -160,7 +160,7 @@ namespace Rendatro.Pue7
 
             Table[] nameTables = new Table[tables.Length];
             for (int i = 0; i < tables.Length; i++)
-                nameTables[i] = Tables[(TablesForRead)tables[i]];
+                nameTables[i] = Tables[tables[i]];
 
             return Download(updateFile, nameTables);
         }
@@ -174,7 +174,7 @@ namespace Rendatro.Pue7
 
             Table[] nameTables = new Table[tables.Length];
             for (int i = 0; i < tables.Length; i++)
-                nameTables[i] = Tables[(string)tables[i]];
+                nameTables[i] = Tables[tables[i]];
 
             return Download(updateFile, nameTables);
         }
@@ -223,12 +223,12 @@ namespace Rendatro.Pue7
         }
         private int DownloadInternal(Table table, bool updateFile)
         {
-            DatabaseContext context = encoder.RequestDB.Count((TablesForRead)table.TableID, 1000);
+            DatabaseContext context = encoder.RequestDB.Count(table.TableID, 1000);
             // Verify context is valid
             if (context.Response == null || !context.IsResponseOK())
             {
                 System.Diagnostics.Debug.Print("DownloadInternal.Err->Table: {0} Count.ResponseState: {1}", table.TableID, context.ResponseState);
-                OnWagaNieOdpowiada((TablesForRead)table.TableID);
+                OnWagaNieOdpowiada(table.TableID);
                 return -1;
             }
             // Get number of table rows in the scale
@@ -278,7 +278,7 @@ namespace Rendatro.Pue7
                 else
                 {
                     System.Diagnostics.Debug.Print("DownloadInternal.Err->TableRecord: {0} Count.ResponseState: {1}", table.TableID, context.ResponseState);
-                    OnWagaNieOdpowiada((TablesForRead)table.TableID);
+                    OnWagaNieOdpowiada(table.TableID);
                     return -1;
                 }
             }
@@ -319,7 +319,7 @@ namespace Rendatro.Pue7
 
             Table[] tables = new Table[tableIDs.Length];
             for (int i = 0; i < tableIDs.Length; i++)
-                tables[i] = Tables[((TablesReadWrite)tableIDs[i]).ToString()];
+                tables[i] = Tables[tableIDs[i].ToString()];
 
             return Upload(fromFile, tables);
         }
@@ -333,7 +333,7 @@ namespace Rendatro.Pue7
 
             Table[] tables = new Table[tableNames.Length];
             for (int i = 0; i < tableNames.Length; i++)
-                tables[i] = Tables[(string)tableNames[i]];
+                tables[i] = Tables[tableNames[i]];
 
             return Upload(fromFile, tables);
         }
@@ -402,7 +402,7 @@ namespace Rendatro.Pue7
                 if (context.Response == null || !context.IsResponseOK())
                 {
                     System.Diagnostics.Debug.Print("UploadInternal.Err->Table: {0} Erase.ResponseState: {1}", tid, context.ResponseState);
-                    OnWagaNieOdpowiada((TablesForRead)table.TableID);
+                    OnWagaNieOdpowiada(table.TableID);
                     return -1;
                 }
                 // Logging
@@ -415,10 +415,10 @@ namespace Rendatro.Pue7
                 eventArgs.State = ProgressEventArgs.ProgressState.Work;
 
                 // Write each record computed when rows were added into the table
-                Rendatro.Streaming.SequentialSerializer[] d = table.InternalRows;
+                Rendatro.Streaming.SequentialSerializer[] rows = table.InternalRows;
                 for (int i = 0; i < count; i++)
                 {
-                    context = encoder.RequestDB.Add(tid, d[i], 1000);
+                    context = encoder.RequestDB.Add(tid, rows[i], 1000);
                     if (context.Response != null && context.IsResponseOK())
                     {// Next #
                         eventArgs.Value += 1;
@@ -428,7 +428,7 @@ namespace Rendatro.Pue7
                     else
                     {
                         System.Diagnostics.Debug.Print("UploadInternal.Err->Table+recerd: {0} Erase.ResponseState: {1}", tid, context.ResponseState);
-                        OnWagaNieOdpowiada((TablesForRead)table.TableID);
+                        OnWagaNieOdpowiada(table.TableID);
                         return -1;
                     }
                 }
@@ -438,7 +438,7 @@ namespace Rendatro.Pue7
                 if (context.Response == null || !context.IsResponseOK())
                 {
                     System.Diagnostics.Debug.Print("UploadInternal.Err->Table: {0} Update.ResponseState: {1}", tid, context.ResponseState);
-                    OnWagaNieOdpowiada((TablesForRead)table.TableID);
+                    OnWagaNieOdpowiada(table.TableID);
                     return -1;
                 }
 

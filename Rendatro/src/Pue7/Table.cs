@@ -191,7 +191,7 @@ namespace Rendatro.Pue7
             TableID = TableCollection.GetTableID<recordType>();
             this.Name = TableCollection.GetName(TableID);
             this.CsvFileName = Path.Combine(path, this.Name + TABLES_EXTENSION);
-            this.LogFileName = (this.CsvFileName + ".Log");
+            this.LogFileName = this.CsvFileName + ".Log";
             Rows = new TypedRows<recordType>(IsReadOnly);
         }
 
@@ -219,7 +219,7 @@ namespace Rendatro.Pue7
 
         public override SequentialSerializer AddNewRow()
         {
-            return AddNewRecord() as SequentialSerializer;
+            return AddNewRecord();
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace Rendatro.Pue7
 
         internal override SequentialSerializer InternalNewRow()
         {
-            return new recordType() as SequentialSerializer;
+            return new recordType();
         }
 
         internal override void InternalAddRow<T>(T row)

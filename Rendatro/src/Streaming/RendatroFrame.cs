@@ -106,7 +106,7 @@ namespace Rendatro.Streaming
 
         private static byte[] FinalizeFrame(RendatroFrame frame)
         {
-            string content = ((char)(byte)frame.direction).ToString();
+            string content = ((char)frame.direction).ToString();
             content += Utility.ToHex(frame.address);
 
             foreach (string field in frame.fields)
@@ -120,38 +120,22 @@ namespace Rendatro.Streaming
             }
             if (!content.EndsWith(SEPARATOR)) content += SEPARATOR;
 
-            byte[] content2 = ContentASCIIEncoding.GetBytes(content);
-            frame.checkSum = Utility.ComputeXOR(content2);
+            frame.checkSum = Utility.ComputeXOR(ContentASCIIEncoding.GetBytes(content));
             content += Utility.ToHex(frame.checkSum) + EndOfFrame;
 
-            content2 = ContentASCIIEncoding.GetBytes(content);
-            return content2;
+            return ContentASCIIEncoding.GetBytes(content);
         }
 
         public static RendatroFrame TryCreate(byte[] content)
         {
-            try
-            {
-                if (content == null || content.Length < 1) return null;
-                return Create(ContentASCIIEncoding.GetString(content));
-            }
-            catch
-            {
-                throw;
-            }
+            if (content == null || content.Length < 1) return null;
+            return Create(ContentASCIIEncoding.GetString(content));
         }
 
         public static RendatroFrame TryCreate(string content)
         {
-            try
-            {
-                if (content == null || content.Length < 1) return null;
-                return Create(content);
-            }
-            catch
-            {
-                throw;
-            }
+            if (content == null || content.Length < 1) return null;
+            return Create(content);
         }
 
         public static RendatroFrame Create(byte[] content)
@@ -177,12 +161,12 @@ namespace Rendatro.Streaming
             if (!(contentBytes[0] >= (byte)FrameDirection.Request && contentBytes[0] <= (byte)FrameDirection.NetCount))
                 throw new FrameException(FrameError.Direction, "content has incorrect Direction", "content");
 
-            byte calculatedControlSumPP = Utility.ComputeXOR(contentBytes, 0, contentBytes.Length - 4);
-            byte controlSumPP = 0;
-            try { controlSumPP = Utility.GetByte(content.Substring(content.Length - 4, 2)); }
+            byte calculatedCheckSum = Utility.ComputeXOR(contentBytes, 0, contentBytes.Length - 4);
+            byte receivedCheckSum = 0;
+            try { receivedCheckSum = Utility.GetByte(content.Substring(content.Length - 4, 2)); }
             catch (Exception ex) { throw new FrameException(FrameError.CheckSum, "Source CheckSum is corrupted", "content", ex); }
 
-            if (calculatedControlSumPP != controlSumPP)
+            if (calculatedCheckSum != receivedCheckSum)
                 throw new FrameException(FrameError.CheckSum, "CheckSum is not equal");
 
             byte deviceAddress = 0;
@@ -200,7 +184,7 @@ namespace Rendatro.Streaming
             record.direction = (FrameDirection)contentBytes[0];
             record.address = deviceAddress;
             record.fields = new List<string>(fields);
-            record.checkSum = calculatedControlSumPP;
+            record.checkSum = calculatedCheckSum;
             record.contentBytes = contentBytes;
 
             return record;

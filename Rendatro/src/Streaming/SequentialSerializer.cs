@@ -117,10 +117,6 @@ namespace Rendatro.Streaming
 					return new byte[0];
 				return ms.ToArray();
 			}
-			catch (Exception)
-			{
-				throw;
-			}
 			finally
 			{
 				writer.Close();

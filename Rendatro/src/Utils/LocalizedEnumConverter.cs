@@ -117,16 +117,12 @@ namespace Rendatro.Utils
 
         public override System.ComponentModel.TypeConverter.StandardValuesCollection GetStandardValues(System.ComponentModel.ITypeDescriptorContext context)
         {
-            System.ComponentModel.TypeConverter.StandardValuesCollection values = base.GetStandardValues(context);
-
-            return values;
+            return base.GetStandardValues(context);
         }
 
         public override bool IsValid(System.ComponentModel.ITypeDescriptorContext context, object value)
         {
-            bool result = base.IsValid(context, value);
-
-            return result;
+            return base.IsValid(context, value);
         }
     }
 
