@@ -168,12 +168,12 @@ namespace BelreRo
         public bool DyNamitDoWork()
         {
             string filePath = Application.StartupPath + "\\LicenceConfig\\dyn_do_work.sql";
-            WriteToTexttLog(ErrorList);
+            WriteToTextLog(ErrorList);
             ErrorList = "";
             DateTime l_start = System.DateTime.Now;    
             readAndRunSql(filePath);
             ErrorList = ErrorList + Microsoft.VisualBasic.DateAndTime.DateDiff(Microsoft.VisualBasic.DateInterval.Second,l_start, System.DateTime.Now,Microsoft.VisualBasic.FirstDayOfWeek.Sunday,Microsoft.VisualBasic.FirstWeekOfYear.Jan1);
-            WriteToTexttLogDyn(ErrorList);
+            WriteToTextLogDyn(ErrorList);
             ErrorList = "";
 
             return true;
@@ -181,21 +181,19 @@ namespace BelreRo
 
         public bool FIX()
         {
-            string filePath = Application.StartupPath + "\\LicenceConfig\\DbUpdscr.sql";
-            filePath = Application.StartupPath + "\\LicenceConfig\\DbUpdate.sql";
-            WriteToTexttLog(ErrorList);
+            string filePath = Application.StartupPath + "\\LicenceConfig\\DbUpdate.sql";
+            WriteToTextLog(ErrorList);
             ErrorList = "";
             readAndRunSql(filePath);
-            WriteToTexttLogUpdate(ErrorList);
+            WriteToTextLogUpdate(ErrorList);
             ErrorList = "";
             //tlumaczenia aby nie zmieniac vlient files
             filePath = Application.StartupPath + "\\layout\\" + Lang + "\\messagesS.dpr";
-            WriteToTexttLog(ErrorList);
+            WriteToTextLog(ErrorList);
             ErrorList = "";
             readAndRunSql(filePath);
-            WriteToTexttLogUpdate(ErrorList);
+            WriteToTextLogUpdate(ErrorList);
             ErrorList = "";
-            DataAccess da = new DataAccess();
             return true;
         }
 
@@ -216,7 +214,7 @@ namespace BelreRo
         }
 
 
-        static void WriteToTexttLog(string message)
+        static void WriteToTextLog(string message)
         {
             try
             {
@@ -226,12 +224,12 @@ namespace BelreRo
             {
             }
             StreamWriter tw = new StreamWriter(Application.StartupPath + "\\logs\\errLogSql.log", true);
-            string sYear = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
+            string sYear = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + " ==> ";
             tw.WriteLine(sYear + message);
             tw.Flush();
             tw.Close();
         }
-        static void WriteToTexttLogUpdate(string message)
+        static void WriteToTextLogUpdate(string message)
         {
             try
             {
@@ -241,13 +239,13 @@ namespace BelreRo
             {
             }
             StreamWriter tw = new StreamWriter(Application.StartupPath + "\\logs\\errUpdate.log", true);
-            string sYear = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
+            string sYear = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + " ==> ";
             tw.WriteLine(sYear + message);
             tw.Flush();
             tw.Close();
         }
 
-        static void WriteToTexttLogDyn(string message)
+        static void WriteToTextLogDyn(string message)
         {
             try
             {
@@ -257,13 +255,13 @@ namespace BelreRo
             {
             }
             StreamWriter tw = new StreamWriter(Application.StartupPath + "\\logs\\errDyn.log", true);
-            string sYear = DateTime.Now.ToShortDateString().ToString() + " " + DateTime.Now.ToLongTimeString().ToString() + " ==> ";
+            string sYear = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString() + " ==> ";
             tw.WriteLine(sYear + message);
             tw.Flush();
             tw.Close();
         }
 
-        string removeCommnts(string sql)
+        string removeComments(string sql)
         {
             string[] Splitter =
               {
@@ -309,7 +307,7 @@ namespace BelreRo
                 foreach (string s in commands)
                 {
                     string sLine = s.Trim();
-                    sLine = removeCommnts(sLine);
+                    sLine = removeComments(sLine);
                     if (sLine != "")
                     {
                             AddToLB(s);
@@ -361,7 +359,7 @@ namespace BelreRo
             foreach (string s in commands)
             {
                 string sLine = s.Trim();
-                sLine = removeCommnts(sLine);
+                sLine = removeComments(sLine);
                 if (sLine != "")
                 {
                     AddToLB(s);
@@ -401,7 +399,7 @@ namespace BelreRo
             foreach (string s in commands)
             {
                 string sLine = s.Trim();
-                sLine = removeCommnts(sLine);
+                sLine = removeComments(sLine);
                 if (sLine != "")
                 {
                     AddToLB(s);
@@ -1172,7 +1170,7 @@ CREATE TABLE [dbo].[ew1_op_brygady](
         }
         void FixTrigger(string TriggerName, string definition)
         {
-            string localNumber = "";
+            string localDopisek_TMP = "";
             AddToLB("Trigger" + TriggerName);
             AddToLB(definition);
             DataAccess data = new DataAccess();
@@ -1180,46 +1178,46 @@ CREATE TABLE [dbo].[ew1_op_brygady](
             +TriggerName +"]'))"+System.Environment.NewLine+"DROP TRIGGER [dbo].["
             +TriggerName +"]";
 
-            if (data.RunProc(CnnString.Get(), sql, out localNumber))
+            if (data.RunProc(CnnString.Get(), sql, out localDopisek_TMP))
             {
-                AddToLB(localNumber);
+                AddToLB(localDopisek_TMP);
                 HasErrors = true;
-                ErrorList = ErrorList + localNumber + "\n";
+                ErrorList = ErrorList + localDopisek_TMP + "\n";
             }
-            if (data.RunProc(CnnString.Get(), definition, out localNumber))
+            if (data.RunProc(CnnString.Get(), definition, out localDopisek_TMP))
             {
-                AddToLB(localNumber);
+                AddToLB(localDopisek_TMP);
                 HasErrors = true;
-                ErrorList = ErrorList + localNumber + "\n";
+                ErrorList = ErrorList + localDopisek_TMP + "\n";
             }
         }
         public void FixSP(string SP, string definition)
         {
-            string localNumber = "";
+            string localDopisek_TMP = "";
             AddToLB("SP:" + SP);
             AddToLB(definition);
             DataAccess data = new DataAccess();
             string sql = "IF  EXISTS (SELECT * FROM dbo.sysobjects WHERE id = OBJECT_ID(N'[dbo].["
             + SP + "]') AND type in (N'P', N'PC'))"+System.Environment.NewLine+"DROP PROCEDURE [dbo].["
             + SP + "]";
-            if (data.RunProc(CnnString.Get(), sql, out localNumber))
+            if (data.RunProc(CnnString.Get(), sql, out localDopisek_TMP))
             {
-                AddToLB(localNumber);
+                AddToLB(localDopisek_TMP);
                 HasErrors = true;
-                ErrorList = ErrorList + localNumber + "\n";
+                ErrorList = ErrorList + localDopisek_TMP + "\n";
             }
 
-            if (data.RunProc(CnnString.Get(), definition, out localNumber))
+            if (data.RunProc(CnnString.Get(), definition, out localDopisek_TMP))
             {
-                AddToLB(localNumber);
+                AddToLB(localDopisek_TMP);
                 HasErrors = true;
-                ErrorList = ErrorList + localNumber + "\n";
+                ErrorList = ErrorList + localDopisek_TMP + "\n";
             }
         }
 
         void FixFunction(string SP, string definition)
         {
-            string localNumber = "";
+            string localDopisek_TMP = "";
             AddToLB("SP:" + SP);
             AddToLB(definition);
             DataAccess data = new DataAccess();
@@ -1227,18 +1225,18 @@ CREATE TABLE [dbo].[ew1_op_brygady](
             + SP + "]') AND type in (N'FN', N'IF', N'TF', N'FS', N'FT'))"+System.Environment.NewLine+"DROP FUNCTION [dbo].["
             + SP + "]" ;
 
-            if (data.RunProc(CnnString.Get(), sql, out localNumber))
+            if (data.RunProc(CnnString.Get(), sql, out localDopisek_TMP))
             {
-                AddToLB(localNumber);
+                AddToLB(localDopisek_TMP);
                 HasErrors = true;
-                ErrorList = ErrorList + localNumber + "\n";
+                ErrorList = ErrorList + localDopisek_TMP + "\n";
             }
 
-            if (data.RunProc(CnnString.Get(), definition, out localNumber))
+            if (data.RunProc(CnnString.Get(), definition, out localDopisek_TMP))
             {
-                AddToLB(localNumber);
+                AddToLB(localDopisek_TMP);
                 HasErrors = true;
-                ErrorList = ErrorList + localNumber + "\n";
+                ErrorList = ErrorList + localDopisek_TMP + "\n";
             }
         }
 

@@ -92,7 +92,7 @@ namespace BelreRo.Tests
             Assert.True(new DatabaseFix().FIX());
 
             Assert.Equal(5L, data.ExecuteScalar(CnnString.Get(), "SELECT id FROM fix_table"));
-            Assert.Equal("Gotowe", MESSAGES.Message.get_("fix_message"));
+            Assert.Equal("Gotowe", MESSAGES.Message.Get("fix_message"));
             Assert.Equal(lines + 2, Log("errUpdate.log").Split('\n').Length);
         }
 

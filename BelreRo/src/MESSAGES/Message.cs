@@ -5,7 +5,7 @@ namespace BelreRo.MESSAGES
     /// </summary>
     public static class Message
     {
-        public static string get_(string key)
+        public static string Get(string key)
         {
             DataAccess da = new DataAccess();
             return da.GetFieldFromDB("SELECT tekst FROM dbo.ew1_komunikaty WHERE klucz = '" + (key ?? "").Replace("'", "''") + "'");

@@ -18,8 +18,8 @@ namespace BelreRo.Viewer
 
             int wysokoscChild;
             int ileWPoziomie;
-            int pocztekX;
-            int pocztekY;
+            int poczatekX;
+            int poczatekY;
 
             szerokoscMain = form1.Width;
             szerokoscChild = form1.MdiChildren[0].Width;
@@ -27,17 +27,17 @@ namespace BelreRo.Viewer
 
             ileWPoziomie = szerokoscMain / szerokoscChild;
 
-            pocztekX = 0;
-            pocztekY = 0;
+            poczatekX = 0;
+            poczatekY = 0;
             for (int i = 0; i < form1.MdiChildren.Length; i++)
             {
-                form1.MdiChildren[i].Left = pocztekX * szerokoscChild;
-                form1.MdiChildren[i].Top = pocztekY * wysokoscChild;
-                pocztekX++;
-                if (pocztekX > ileWPoziomie - 1)
+                form1.MdiChildren[i].Left = poczatekX * szerokoscChild;
+                form1.MdiChildren[i].Top = poczatekY * wysokoscChild;
+                poczatekX++;
+                if (poczatekX > ileWPoziomie - 1)
                 {
-                    pocztekX = 0;
-                    pocztekY++;
+                    poczatekX = 0;
+                    poczatekY++;
                 }
             }
         }
@@ -51,7 +51,7 @@ namespace BelreRo.Viewer
             int wysTop = 100;
             try
             {
-                wysTop = Convert.ToInt32(BelreRo.MESSAGES.Message.get_("ALEX_Height-X"));
+                wysTop = Convert.ToInt32(BelreRo.MESSAGES.Message.Get("ALEX_Height-X"));
             }
             catch
             {
